@@ -1,0 +1,1 @@
+public enum AttackType { Compliment, Gift, Insult, Other }

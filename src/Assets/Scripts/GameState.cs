@@ -1,0 +1,7 @@
+public enum GameState { 
+    Explore, Battle, Win, Lose, 
+    FadeInToExplore,
+    FadeOutToNextRoom,
+    DelayToExplore,
+    FadeOutToReplay
+}

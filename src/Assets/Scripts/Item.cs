@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Item : MonoBehaviour
+{
+    public AttackItem Attack;
+    public int HealthIncrease = 0;
+}

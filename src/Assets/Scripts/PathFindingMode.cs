@@ -1,0 +1,1 @@
+public enum PathFindingMode { None, Target, Touch }
