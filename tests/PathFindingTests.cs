@@ -5,9 +5,9 @@ using Xunit;
 
 public class PathFindingTests {
 
-    // # wall, . floor; the top row is the highest y. The pocket at x = 7 is walled off.
+    // # wall, . floor; the top row is the highest y. The pocket at x = 7 is walled off; the map is open at 1 4.
     private static readonly string[] Rows = {
-        "#########",
+        "#.#######",
         "#..#..#.#",
         "#..#..#.#",
         "#.....#.#",
@@ -24,7 +24,7 @@ public class PathFindingTests {
     }
 
     [Fact]
-    public void AStarGoesAroundWallsStopsBesideAClickedWallAndFailsWhenWalledOff() {
+    public void AStarGoesAroundWallsStopsBesideAClickedWallAndFindsNoPathWalledOffOrOffTheMap() {
         var map = NewMap();
         var pathFinding = new PathFinding(map);
         var path = new List<Vector2>();
@@ -44,6 +44,7 @@ public class PathFindingTests {
 
         Assert.False(pathFinding.GetPathAStar(new Vector2(1, 3), new Vector2(7, 2), path, used, PathFindingMode.Target));
         Assert.Empty(path);
+        Assert.False(pathFinding.GetPathAStar(new Vector2(1, 3), new Vector2(1, 9), path, used, PathFindingMode.Touch));
     }
 
     [Fact]

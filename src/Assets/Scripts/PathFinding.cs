@@ -99,7 +99,7 @@ public class PathFinding
         root.Reset();
         root.Node = map.GetNode(startPosition);
         cache[root.Node] = root;
-        if (root.Node == null)
+        if (root.Node.IsNull)
             return false;
 
         var frontier = this.frontier;
@@ -143,7 +143,7 @@ public class PathFinding
         goal.Node = map.GetNode(endPosition);
         cache[goal.Node] = goal;
         
-        if (start.Node == null || goal.Node == null)
+        if (start.Node.IsNull || goal.Node.IsNull)
             return false;
 
         var frontier = this.frontier;
