@@ -56,7 +56,7 @@ namespace UnityEngine {
         public static Object Load(string path) {
             var folder = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path));
             var file = Directory.Exists(folder) ? Directory.GetFiles(folder, Path.GetFileName(path) + ".*").FirstOrDefault() : null;
-            return file == null ? null : new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
+            return file == null ? null : new TextAsset(File.ReadAllText(file));
         }
     }
 
