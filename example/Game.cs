@@ -184,7 +184,7 @@ public static class Game {
                 foreach (Transform child in parent) {
                     var sprite = child.GetComponent<SpriteRenderer>();
                     int x = Mathf.RoundToInt(child.position.x), y = Mathf.RoundToInt(child.position.y);
-                    if (tiles[y, x] == 0 || sprite.sortingOrder >= orders[y, x]) {
+                    if (sprite.sortingOrder >= orders[y, x]) {
                         tiles[y, x] = Glyphs[sprite.sprite.name];
                         orders[y, x] = sprite.sortingOrder;
                     }

@@ -51,7 +51,7 @@ namespace UnityEngine {
                     Call(behaviour, "Update");
             }
             var due = routines.Where(r => r.Value <= time).ToList();
-            routines.RemoveAll(due.Contains);
+            routines.RemoveAll(r => r.Value <= time);
             foreach (var routine in due)
                 Resume(routine.Key);
 
