@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -71,7 +72,10 @@ public class GameTests {
 
     [Fact]
     public void EachRoomIsBuiltFromItsFile() {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         var manager = NewGame();
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Assert.All(manager.weaknesses, weakness => Assert.Equal(0.5f, weakness.ResistanceModifier));
         var roomLoader = manager.GetComponent<RoomLoader>();
         var surnames = Tools.LoadStringList("surnames");
         for (int room = 0; room <= manager.FinalRoomNumber; room++) {

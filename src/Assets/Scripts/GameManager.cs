@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -94,7 +95,7 @@ public class GameManager : MonoBehaviour
                 var weakness = new Weakness
                 {
                     AttackType = (AttackType)Enum.Parse(typeof(AttackType), lineSplit[0], true),
-                    ResistanceModifier = float.Parse(lineSplit[1]),
+                    ResistanceModifier = float.Parse(lineSplit[1], CultureInfo.InvariantCulture),
                     Text = lineSplit[2]
                 };
                 weaknesses.Add(weakness);
