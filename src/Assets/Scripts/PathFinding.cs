@@ -43,7 +43,7 @@ public class PathFinding
         }
     }
 
-    void AddNeighborNode2(List<PathNode> nodes, PathNode startNode, int x, int y, PathNode goal)
+    void AddDiagonalNeighborNode(List<PathNode> nodes, PathNode startNode, int x, int y, PathNode goal)
     {
         var node = map.GetNode(x, y);
         if (node.IsPassable || goal != null && node == goal.Node)
@@ -75,10 +75,10 @@ public class PathFinding
         AddNeighborNode(neighborNodes, x, y + 1, goal);
         if (goal != null)
         {
-            AddNeighborNode2(neighborNodes, node, x + 1, y + 1, goal);
-            AddNeighborNode2(neighborNodes, node, x - 1, y + 1, goal);
-            AddNeighborNode2(neighborNodes, node, x - 1, y - 1, goal);
-            AddNeighborNode2(neighborNodes, node, x + 1, y - 1, goal);
+            AddDiagonalNeighborNode(neighborNodes, node, x + 1, y + 1, goal);
+            AddDiagonalNeighborNode(neighborNodes, node, x - 1, y + 1, goal);
+            AddDiagonalNeighborNode(neighborNodes, node, x - 1, y - 1, goal);
+            AddDiagonalNeighborNode(neighborNodes, node, x + 1, y - 1, goal);
         }
         return neighborNodes;
     }
