@@ -62,7 +62,7 @@ public class BattlePanel : MonoBehaviour {
     private void UpdateEnemyHealth() {
 
         var size = EnemyHealth.sizeDelta;
-        size.x = ((float)enemy.Health / (float)enemy.MaxHealth) * HealthBarSize;
+        size.x = ((float)enemy.Health / enemy.MaxHealth) * HealthBarSize;
         EnemyHealth.sizeDelta = size;
     }
 

@@ -222,20 +222,20 @@ public class PathFinding
         for (; magnitude > 1f; magnitude -= 0.2f)
         {
             checkPosition += direction;
-            int x = (int)Mathf.RoundToInt(checkPosition.x - 0.48f);
-            int y = (int)Mathf.RoundToInt(checkPosition.y - 0.48f);
+            int x = Mathf.RoundToInt(checkPosition.x - 0.48f);
+            int y = Mathf.RoundToInt(checkPosition.y - 0.48f);
             if (!map.GetNode(x, y).IsPassable)
                 break;
-            x = (int)Mathf.RoundToInt(checkPosition.x - 0.48f);
-            y = (int)Mathf.RoundToInt(checkPosition.y + 0.48f);
+            x = Mathf.RoundToInt(checkPosition.x - 0.48f);
+            y = Mathf.RoundToInt(checkPosition.y + 0.48f);
             if (!map.GetNode(x, y).IsPassable)
                 break;
-            x = (int)Mathf.RoundToInt(checkPosition.x + 0.48f);
-            y = (int)Mathf.RoundToInt(checkPosition.y - 0.48f);
+            x = Mathf.RoundToInt(checkPosition.x + 0.48f);
+            y = Mathf.RoundToInt(checkPosition.y - 0.48f);
             if (!map.GetNode(x, y).IsPassable)
                 break;
-            x = (int)Mathf.RoundToInt(checkPosition.x + 0.48f);
-            y = (int)Mathf.RoundToInt(checkPosition.y + 0.48f);
+            x = Mathf.RoundToInt(checkPosition.x + 0.48f);
+            y = Mathf.RoundToInt(checkPosition.y + 0.48f);
             if (!map.GetNode(x, y).IsPassable)
                 break;
         }
