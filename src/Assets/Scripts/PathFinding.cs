@@ -65,8 +65,7 @@ public class PathFinding
 
     public List<PathNode> GetNeighbors(PathNode node, PathNode goal)
     {
-        this.neighborNodes.Clear();
-        var neighborNodes = this.neighborNodes;
+        neighborNodes.Clear();
         var x = (int)node.Node.Position.x;
         var y = (int)node.Node.Position.y;
         AddNeighborNode(neighborNodes, x + 1, y, goal);
@@ -85,9 +84,8 @@ public class PathFinding
 
     public float Heuristic(PathNode goal, PathNode next)
     {
-        var result = Mathf.Abs(goal.Node.Position.x - next.Node.Position.x) +
+        return Mathf.Abs(goal.Node.Position.x - next.Node.Position.x) +
             Mathf.Abs(goal.Node.Position.y - next.Node.Position.y);
-        return result;
     }
 
     public bool FindEmptyNode(Vector2 startPosition, float minDistance, out MapNode emptyNode)
@@ -102,7 +100,6 @@ public class PathFinding
         if (root.Node.IsNull)
             return false;
 
-        var frontier = this.frontier;
         frontier.Clear();
         frontier.Enqueue(root, 0);
 
@@ -146,7 +143,6 @@ public class PathFinding
         if (start.Node.IsNull || goal.Node.IsNull)
             return false;
 
-        var frontier = this.frontier;
         frontier.Clear();
         frontier.Enqueue(start, 0);
 

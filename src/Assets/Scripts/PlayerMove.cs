@@ -82,8 +82,6 @@ public class PlayerMove : MonoBehaviour {
 
             steer.Update(Time.deltaTime);
 
-            var position = steer.Position;
-
             if (steer.Arrived) {
 
                 if (waypoint <= 0) {
@@ -95,7 +93,7 @@ public class PlayerMove : MonoBehaviour {
                 }
             } else {
 
-                Player.position = position;
+                Player.position = steer.Position;
                 OnPlayerMoving();
             }
         }

@@ -106,8 +106,7 @@ public class RoomLoader : MonoBehaviour {
         spriteRenderer.sortingOrder = 1;
 
         var item = gameObject.AddComponent<Item>();
-        var randomAttack = kindAttacks[Random.Range(1, kindAttacks.Count)];
-        item.Attack = randomAttack;
+        item.Attack = kindAttacks[Random.Range(1, kindAttacks.Count)];
 
         if (isHealth) {
             item.HealthIncrease = Random.Range(25, 75);

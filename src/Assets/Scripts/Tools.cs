@@ -44,10 +44,7 @@ public static class Tools {
             EventSystem.current.RaycastAll(pointer, hits);
 
             for (int i=0; i <hits.Count; i++) {
-                var hit = hits[i];
-                var go = hit.gameObject;
-
-                if (go.layer == LayerMask.NameToLayer("UI")) {
+                if (hits[i].gameObject.layer == LayerMask.NameToLayer("UI")) {
                     return true;
                 }
             }
