@@ -161,7 +161,7 @@ public class BattlePanel : MonoBehaviour {
         UpdatePlayerHealth();
 
         if (player.Health == 0) {
-            AddStatus(string.Format("<color=blue>You</color> have failed as a mother."));
+            AddStatus("<color=blue>You</color> have failed as a mother.");
             AddStatus("\nClick to move on...");
             Sounds.PlayDie();
             Won = false;
